@@ -1,0 +1,133 @@
+using SelsaVik.Common;
+using Prism.Events;
+using Prism.Navigation;
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace SelsaVik.Common
+{
+    public static class GlobalSettings
+    {
+        public static List<ItemConfig> Items;
+
+        public static Dictionary<string, List<ItemConfig>> Groups = new Dictionary<string, List<ItemConfig>>();
+
+        public static ItemConfig SelectedItem;
+
+        public static string SelectedGrouop;
+
+        public static UserPreferencesVersion CurrentUserPreferencesVersion { get; set; } = new UserPreferencesVersion();
+        public static UserPreferences CurrentUserPreferences { get; set; } = new UserPreferences();
+
+        public static Views.MainPage MainPageInstance;
+
+        public static string AdmobApplicationIdFromMainfest;
+
+        public static AdMobSetting AdUnitIds;
+
+        public static bool IsInterstitialAdRunningLock = false;
+        public static bool IsRewardAdRunningLock = false;
+        public static bool IsGameRunningLock = false;
+
+        /// <summary>
+        /// Counts are keyed by type name joined to mpo, then by ad type. Example: type "Foo" with
+        /// mpo 3 gives key "Foo3".
+        /// </summary>
+        private static Dictionary<string, Dictionary<AdType, int>> AdCountDict = new Dictionary<string, Dictionary<AdType, int>>();
+
+        public static int GetAdCount(Type type, int mpo, AdType adType)
+        {
+            var mpoKey = type.Name + mpo.ToString();
+            if (AdCountDict.ContainsKey(mpoKey) && AdCountDict[mpoKey].ContainsKey(adType))
+            {
+                return AdCountDict[mpoKey][adType];
+            }
+            return 0;
+        }
+
+        public static void IncrementAdCount(Type type, int mpo, AdType adType)
+        {
+            var mpoKey = type.Name + mpo.ToString();
+            if (!AdCountDict.ContainsKey(mpoKey))
+            {
+                AdCountDict[mpoKey] = new Dictionary<AdType, int>();
+            }
+
+            if (!AdCountDict[mpoKey].ContainsKey(adType))
+            {
+                AdCountDict[mpoKey][adType] = 0;
+            }
+
+            AdCountDict[mpoKey][adType] += 1;
+        }
+
+        /// <summary>
+        /// Writes one line per key and ad type with lowercase letters removed, so "Foo3 - Banner:
+        /// 2" prints as "F3 - B: 2".
+        /// </summary>
+        public static string PrintAdCountDict()
+        {
+            var strBuilder = new StringBuilder();
+            foreach (var key in AdCountDict.Keys)
+            {
+                var tmpDict = AdCountDict[key];
+                foreach (var key2 in tmpDict.Keys)
+                {
+                    var line = $"{key} - {key2.ToString()}: {tmpDict[key2]}";
+                    strBuilder.AppendLine(GetNonLowerCases(line));
+                }
+
+            }
+            return strBuilder.ToString().Trim();
+        }
+
+        private static string GetNonLowerCases(string line)
+        {
+            var strBuilder = new StringBuilder();
+
+            foreach (var c in line)
+            {
+                if (!char.IsLower(c))
+                {
+                    strBuilder.Append(c);
+                }
+            }
+            return strBuilder.ToString();
+        }
+
+        /// <summary>
+        /// Versions are compared as digits with dots removed, so "1.2.10" becomes 1210 and "1.3"
+        /// becomes 13.
+        /// </summary>
+        public static bool ShouldSuggestUpgrade()
+        {
+            try
+            {
+                var currentVersion = long.Parse(AppInfo.VersionString.Replace(".", ""));
+                var latestVersion = long.Parse(RemotePackageSettings.PackageConfigurationRoot.PackageValidation.VersionOnGooglePlay.Replace(".", ""));
+
+                if (currentVersion < latestVersion)
+                {
+                    return true;
+                }
+
+                // An Admob setting that fails validation also triggers the upgrade prompt.
+                if (!RemotePackageSettings.PackageConfigurationRoot.PackageValidation.ValidateAdmobSetting(AdmobApplicationIdFromMainfest, AdUnitIds))
+                {
+                    return true;
+                }
+
+                return false;
+            }
+            catch(Exception ex)
+            {
+                GlobalHelper.WriteDebug(MethodInfo.GetCurrentMethod(), ex);
+                return true;
+            }
+        }
+    }
+}

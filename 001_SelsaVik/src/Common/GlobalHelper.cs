@@ -33,7 +33,7 @@ namespace SelsaVik.Common
             WriteDebug(mb, "");
         }
 
-        public static void FadeToVisible(ImageButton btn)
+        public static void FadeToVisible(this ImageButton btn)
         {
             btn.Opacity = 0;
             btn.IsVisible = true;
@@ -208,7 +208,7 @@ namespace SelsaVik.Common
         /// <summary>
         /// A null image keeps the button's current Source.
         /// </summary>
-        public static void AddButtonIfVisibleElseDetach(StackLayout panel, ImageButton btn, bool isVisible, ImageSource img)
+        public static void AddButtonIfVisibleElseDetach(this StackLayout panel, ImageButton btn, bool isVisible = true, ImageSource img = null)
         {
             if (isVisible) 
             {

@@ -1,5 +1,4 @@
 using SelsaVik.Common;
-using Prism.Events;
 using Prism.Navigation;
 using System;
 using System.Collections.Generic;

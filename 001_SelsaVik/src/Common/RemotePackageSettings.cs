@@ -15,7 +15,7 @@ namespace SelsaVik.Common
 
         public static string GetPackageConfigurationJson()
         {
-            string url = "https://selsavik.example/" + PackageConfig.InitPackage + "/" + PackageConfig.InitPackage + "_PackageConfiguration_v" + PackageConfig.RemotePackageConfigurationVersion + ".json";
+            string url = PackageConfig.RemotePackageConfigurationBaseUrl + PackageConfig.InitPackage + "/" + PackageConfig.InitPackage + "_PackageConfiguration_v" + PackageConfig.RemotePackageConfigurationVersion + ".json";
             GlobalHelper.WriteDebug(MethodInfo.GetCurrentMethod(), url);
             return (GlobalHelper.DownloadString(url));
         }

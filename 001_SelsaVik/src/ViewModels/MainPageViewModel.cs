@@ -1,7 +1,5 @@
-using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
-using Prism.Services;
 using Xamarin.Forms;
 
 namespace SelsaVik.ViewModels

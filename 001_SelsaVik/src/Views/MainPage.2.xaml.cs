@@ -312,13 +312,13 @@ namespace SelsaVik.Views
             {
                 item.IsFavorite = true;
                 LocallySavedData.AddToFavorite(item.Name);
-                DisplayToastMessage(ToastLength: 3, Message: $"Adding '{item.Name}' to Your Favorite");
+                DisplayToastMessage(3, $"Adding '{item.Name}' to Your Favorite");
             }
             else
             {
                 item.IsFavorite = false;
                 LocallySavedData.RemoveFromFavorite(item.Name);
-                DisplayToastMessage(ToastLength: 3, Message: $"Removing '{item.Name}' from Your Favorite");
+                DisplayToastMessage(3, $"Removing '{item.Name}' from Your Favorite");
             }
 
             // Only this heart is refreshed. The Favorites list itself is not rebuilt until
@@ -557,13 +557,13 @@ namespace SelsaVik.Views
                         catch (Exception)
                         {
                             GlobalHelper.CheckValidCacheExist(item.ContentUrl, item.ContentSize);
-                            DisplayPleaseConnect(isAlert: false);
+                            DisplayPleaseConnect(false);
                         }
 
                     }
                     else
                     {
-                        DisplayPleaseConnect(isAlert: false);
+                        DisplayPleaseConnect(false);
                         shouldContinue = false;
                     }
                 }

@@ -1,4 +1,3 @@
-using Essential.Interfaces;
 using SelsaVik.Common;
 using SelsaVik.Views;
 using MarcTron.Plugin;

@@ -114,7 +114,7 @@ doneGotoLabel:
             }
             else
             {
-                DisplayToastMessage(CommunityToolkit.Core.ToastDuration.ShortDuration, "Please wait for a few second before rotate ...");
+                DisplayToastMessage(3, "Please wait for a few second before rotate ...");
 
             }
 

@@ -7,9 +7,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using SelsaVik.Common;
 using MarcTron.Plugin;
-using Xamarin.CommunityToolkit.Effects;
 using Syncfusion.SfPdfViewer.XForms;
-using Xamarin.CommunityToolkit.Converters;
 
 namespace SelsaVik.Views
 {

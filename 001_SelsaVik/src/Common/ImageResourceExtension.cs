@@ -1,0 +1,9 @@
+namespace SelsaVik.Common
+{
+    /// <summary>
+    /// Marks the assembly that holds the embedded images that GlobalImageSource reads.
+    /// </summary>
+    public class ImageResourceExtension
+    {
+    }
+}

@@ -52,8 +52,8 @@ namespace SelsaVik.Views
             try
             {
                 InitializeComponent();
-                this.Appearing += MainPage_Appearing;
                 Restart();
+                this.Appearing += MainPage_Appearing;
             }
             catch (Exception ex)
             {

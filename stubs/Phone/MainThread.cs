@@ -40,7 +40,7 @@ namespace Phone
 
         public override SynchronizationContext CreateCopy() => this;
 
-        // Downloads in flight (WebClient's async operations) keep Settle waiting.
+        // Downloads (WebClient's async operations) and async void handlers in flight keep Settle waiting.
         public override void OperationStarted() => Interlocked.Increment(ref _operations);
 
         public override void OperationCompleted() => Interlocked.Decrement(ref _operations);
@@ -72,9 +72,10 @@ namespace Phone
         }
 
         /// <summary>
-        /// Runs posted actions until no download is in flight and nothing has come for a moment.
+        /// Runs posted actions until nothing has come for a moment and no download or async
+        /// handler is in flight, unless the app waits for the user (an open alert).
         /// </summary>
-        public void Settle()
+        public void Settle(Func<bool> waitingForUser)
         {
             var clock = Stopwatch.StartNew();
             var quietSince = clock.Elapsed;
@@ -84,7 +85,7 @@ namespace Phone
                 {
                     quietSince = clock.Elapsed;
                 }
-                else if (_operations == 0 && clock.Elapsed - quietSince > TimeSpan.FromMilliseconds(300))
+                else if ((_operations == 0 || waitingForUser()) && clock.Elapsed - quietSince > TimeSpan.FromMilliseconds(300))
                 {
                     return;
                 }

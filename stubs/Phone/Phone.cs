@@ -82,7 +82,7 @@ namespace Phone
 
         private void Print()
         {
-            _mainThread.Settle();
+            _mainThread.Settle(() => _alerts.Count > 0);
             _screen = new Screen(_app.MainPage.Navigation.NavigationStack.Last(), _alerts);
             Console.Write(_screen.Text);
         }

@@ -135,12 +135,30 @@ namespace SelsaVik.Tests
         }
 
         /// <summary>
-        /// Taps the first numbered element whose screen line holds the text.
+        /// Taps the element on the first screen line that holds the text: that line's number, else
+        /// the nearest numbered line above it, or with next the first numbered line below it.
         /// </summary>
-        public string Tap(string text, int skip = 0)
+        public string Tap(string text, bool next = false)
         {
-            var line = Screen.Split('\n').Where(x => x.Contains(text) && Regex.IsMatch(x, @"#\d+ ")).Skip(skip).First();
-            return Do("tap " + Regex.Match(line, @"#(\d+) ").Groups[1].Value);
+            var lines = Screen.Split('\n').ToList();
+            var at = lines.FindIndex(x => x.Contains(text));
+            var numbered = new Regex(@"^\s*#(\d+) ");
+            var index = next
+                ? lines.FindIndex(at + 1, x => numbered.IsMatch(x))
+                : lines.FindLastIndex(at, x => numbered.IsMatch(x));
+            return Do("tap " + numbered.Match(lines[index]).Groups[1].Value);
+        }
+
+        /// <summary>
+        /// Types the text into the feedback editor and submits it from the settings panel.
+        /// </summary>
+        public string Feedback(string text)
+        {
+            Tap("btnMenuToggle");
+            Tap("btnSetting");
+            Tap("\"Submit Feedback\"");
+            Do($"type {Regex.Match(Screen, @"#(\d+) Editor edtSubmitFeedback").Groups[1].Value} {text}");
+            return Tap("\"Submit\"");
         }
 
         public void Dispose()

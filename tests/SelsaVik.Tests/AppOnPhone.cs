@@ -98,7 +98,7 @@ namespace SelsaVik.Tests
             Phone.Start(CatalogueServer.Instance.BaseUrl);
         }
 
-        private static void ResetStatics()
+        internal static void ResetStatics()
         {
             SetStatic(typeof(LocallySavedData), "FavoriteListInMemory", null);
             ((IDictionary)GetStatic(typeof(GlobalHelper), "IsDownloadInProgress")).Clear();
@@ -154,7 +154,10 @@ namespace SelsaVik.Tests
         /// </summary>
         public string Feedback(string text)
         {
-            Tap("btnMenuToggle");
+            if (!Screen.Contains("btnSetting"))
+            {
+                Tap("btnMenuToggle");
+            }
             Tap("btnSetting");
             Tap("\"Submit Feedback\"");
             Do($"type {Regex.Match(Screen, @"#(\d+) Editor edtSubmitFeedback").Groups[1].Value} {text}");

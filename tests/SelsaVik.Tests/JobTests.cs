@@ -77,7 +77,7 @@ namespace SelsaVik.Tests
             Assert.Contains("== alert: Free Download", app.Tap("\"The Lost Star\""));
             app.Do("yes");
             Assert.Matches(@"coversstar.png\s+Label ""The Lost Star""", app.Screen);
-            Assert.True(File.Exists(Path.Combine(app.Home, "cache", "1270018404a00004storiesstar.pdf")) || Directory.GetFiles(Path.Combine(app.Home, "cache"), "*star.pdf").Length == 1);
+            Assert.Single(Directory.GetFiles(Path.Combine(app.Home, "cache"), "*storiesstar.pdf"));
         }
 
         [Fact]

@@ -213,6 +213,7 @@ namespace SelsaVik.Tests
             app.Do("yes");
             app.Tap("\"The Clever Fox\"");
             app.Do("yes");
+            app.Tap("\"Sleepy Owl\"", next: true);
             LocallySavedData.IsSpeakerOn = false;
             var printed = app.Feedback("restart 2");
             Assert.Contains("a00004_PackageConfiguration_v2.json", string.Join("\n", GlobalHelper.DebugMessages.TakeLast(20)));
@@ -224,6 +225,7 @@ namespace SelsaVik.Tests
             Assert.DoesNotContain("btnRewardWatchAd", app.Screen);
             Assert.Contains("xPlayer source=none", app.Screen);
             Assert.Matches(@"coversfox.png opacity=0.3\s+Label ""The Clever Fox""", app.Screen);
+            Assert.Matches(@"""Sleepy Owl""\s+Grid\s+#\d+ ImageButton image=HeartEmpty", app.Screen);
 
             app.Do("yes");
             app.Tap("\"Moon Castle\"");

@@ -28,6 +28,8 @@ namespace SelsaVik.Common
             Preferences.Clear(SavedData_LastContentConfigurationUrl);
             Preferences.Clear(SavedData_ContentConfigurationRootJson);
             Preferences.Clear(SavedData_IsSpeakerOn);
+            // The favourites read into memory go too, so the next GetFavorites reads the cleared list.
+            FavoriteListInMemory = null;
         }
 
         static public bool IsSpeakerOn

@@ -35,7 +35,7 @@ namespace SelsaVik.Common
         /// </summary>
         public static readonly string InitPackage = PackageConfigAutoGen.InitPackage;
         public static string RemotePackageConfigurationVersion = "3";
-        // The address that the package folder is downloaded from; a test phone points it elsewhere.
+        // The address that the package folder is downloaded from; the phone's --base-url points it elsewhere.
         public static string RemotePackageConfigurationBaseUrl = "https://selsavik.example/";
     }
 }

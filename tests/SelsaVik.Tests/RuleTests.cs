@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using SelsaVik.Common;
 using Syncfusion.SfPdfViewer.XForms;
@@ -245,6 +246,27 @@ namespace SelsaVik.Tests
             var printed = app.Feedback("restart 9");
             Assert.Contains("== alert: Unable to connect", printed);
             Assert.DoesNotContain("adBanner", app.Screen);
+        }
+
+        [Fact]
+        public void FailedDownloads_AreNotKeptAsCacheAndLeaveThePageUsable()
+        {
+            using var app = new AppOnPhone(edit: (path, text) => Regex.Replace(text
+                .Replace("covers/fox.png", "covers/gone.png").Replace("music/forest.mp3", "music/gone.mp3")
+                .Replace("backgrounds/night.png", "backgrounds/gone.png")
+                .Replace("stories/star.pdf", "stories/gone.pdf").Replace("\"ContentSize\": 1432", "\"ContentSize\": 0"),
+                "\"[^\"]*stories/dragon.pdf\"", "\"not a web address\""));
+            app.Do("yes");
+            app.Tap("\"The Lost Star\"");
+            app.Do("yes");
+            Assert.Matches(@"coversstar.png opacity=0.3\s+Label ""The Lost Star""", app.Screen);
+            app.Tap("\"Dragon Picnic\"");
+            Assert.Contains("== alert: Unable to connect", app.Do("yes"));
+            app.Do("no");
+            Assert.DoesNotContain("grdStatusOverlay", app.Screen);
+            Assert.DoesNotContain("disabled", app.Screen);
+            app.Tap("Label \"Animals\"");
+            Assert.Empty(Directory.GetFiles(Path.Combine(app.Home, "cache"), "*gone*"));
         }
 
         [Fact]

@@ -284,6 +284,12 @@ namespace SelsaVik.Common
                 {
                     try
                     {
+                        // A failed or cut-off download is not kept as cache.
+                        if (e.Error != null)
+                        {
+                            File.Delete(cachePath);
+                            throw e.Error;
+                        }
                         xPlayer.Source = new FileMediaSource { File = cachePath };
                     }
                     catch (Exception ex)
@@ -343,6 +349,12 @@ namespace SelsaVik.Common
                 {
                     try
                     {
+                        // A failed or cut-off download is not kept as cache.
+                        if (e.Error != null)
+                        {
+                            File.Delete(cachePath);
+                            throw e.Error;
+                        }
                         imgButton.Source = ImageSource.FromFile(cachePath);
                     }
                     catch (Exception ex)
@@ -400,6 +412,12 @@ namespace SelsaVik.Common
                 {
                     try
                     {
+                        // A failed or cut-off download is not kept as cache.
+                        if (e.Error != null)
+                        {
+                            File.Delete(cachePath);
+                            throw e.Error;
+                        }
                         page.BackgroundImageSource = ImageSource.FromFile(cachePath);
                     }
                     catch (Exception ex)
@@ -509,12 +527,19 @@ namespace SelsaVik.Common
                 {
                     try
                     {
+                        if (e.Error != null)
+                        {
+                            throw e.Error;
+                        }
                         var file = File.Open(cachePath, FileMode.Open, System.IO.FileAccess.Read, FileShare.Read);
 
                         viewer.LoadDocument(file);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        // A failed download or a file the viewer can't load is not kept as cache.
+                        File.Delete(cachePath);
+                        WriteDebug(MethodBase.GetCurrentMethod(), ex);
                     }
                 };
                 client.DownloadFileAsync(new Uri(url), cachePath);

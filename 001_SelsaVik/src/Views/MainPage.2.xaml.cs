@@ -524,8 +524,8 @@ namespace SelsaVik.Views
                             lblOverlayStatus.Text = $"Downloading ... 0% completed";
                             grdStatusOverlay.IsVisible = true;
                             // The groups, items and scroll view stay disabled until
-                            // DownloadFileCompleted fires, which keeps other taps from starting a
-                            // second download.
+                            // DownloadFileCompleted fires or the start fails, which keeps other
+                            // taps from starting a second download.
                             EnableGame(false);
                             WebClient client = new WebClient();
 
@@ -539,11 +539,16 @@ namespace SelsaVik.Views
                                 });
                             };
 
-                            // This runs on success, failure or cancel alike. It hides the overlay
-                            // and re-enables the page, and CheckAndEnableItems then brightens the
-                            // button only if the cache now checks as valid.
+                            // This runs on success, failure or cancel alike. A failed download is
+                            // not kept as cache. It hides the overlay and re-enables the page, and
+                            // CheckAndEnableItems then brightens the button only if the cache now
+                            // checks as valid.
                             client.DownloadFileCompleted += (s, e) =>
                             {
+                                if (e.Error != null)
+                                {
+                                    System.IO.File.Delete(GlobalHelper.GetCachePath(item.ContentUrl));
+                                }
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     grdStatusOverlay.IsVisible = false;
@@ -556,6 +561,8 @@ namespace SelsaVik.Views
                         }
                         catch (Exception)
                         {
+                            grdStatusOverlay.IsVisible = false;
+                            EnableGame(true);
                             GlobalHelper.CheckValidCacheExist(item.ContentUrl, item.ContentSize);
                             DisplayPleaseConnect(false);
                         }

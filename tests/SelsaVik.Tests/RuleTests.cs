@@ -241,6 +241,11 @@ namespace SelsaVik.Tests
         {
             using var app = new AppOnPhone();
             app.Do("yes");
+            app.Tap("btnMenuToggle");
+            app.Tap("btnSetting");
+            app.Tap("\"Submit Feedback\"");
+            Assert.Contains("== alert: Feedback", app.Tap("\"Submit\""));
+            app.Do("yes");
             Assert.Contains("== alert: Feedback", app.Feedback("stories are great"));
             app.Do("yes");
             var printed = app.Feedback("restart 9");

@@ -560,23 +560,23 @@ namespace SelsaVik.Views
         private void SubmitFeedbackButton_Clicked(object sender, System.EventArgs e)
         {
             grdSubmitFeedbackOverlay.IsVisible = false;
-            if (edtSubmitFeedback.Text.Trim() == "debug")
+            if ((edtSubmitFeedback.Text ?? "").Trim() == "debug")
             {
                 edtDebug.Text = string.Join(Environment.NewLine + Environment.NewLine, GlobalHelper.DebugMessages);
                 grdDebugOverlay.IsVisible = true;
             }
-            else if (edtSubmitFeedback.Text.Trim() == "iap")
+            else if ((edtSubmitFeedback.Text ?? "").Trim() == "iap")
             {
                 grdIAPOverlay.IsVisible = true;
             }
-            else if (edtSubmitFeedback.Text.Trim() == "restart")
+            else if ((edtSubmitFeedback.Text ?? "").Trim() == "restart")
             {
                 LocallySavedData.ClearLocallySavedData();
                 GlobalHelper.ClearAllCache();
                 Restart();
 				RunWhenMainPageAppears();
             }
-            else if (edtSubmitFeedback.Text.Trim().StartsWith("restart "))  //with argument for version
+            else if ((edtSubmitFeedback.Text ?? "").Trim().StartsWith("restart "))  //with argument for version
             {
                 LocallySavedData.ClearLocallySavedData();
                 GlobalHelper.ClearAllCache();

@@ -6,7 +6,6 @@ using Plugin.InAppBilling;
 using Syncfusion.SfPdfViewer.XForms;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -144,7 +143,7 @@ namespace SelsaVik.Views
 
         #region Connection Related
         /// <summary>
-        /// With forceExit the negative button becomes "Exit App" and closes the main window;
+        /// With forceExit the negative button becomes "Exit App" and ends the app's process;
         /// otherwise that button only dismisses the alert. The positive button always opens the
         /// store page for this package.
         /// </summary>
@@ -163,7 +162,7 @@ namespace SelsaVik.Views
             {
                 if (forceExit)
                 {
-                    Process.GetCurrentProcess().CloseMainWindow();
+                    Environment.Exit(0);
                 }
             }
         }

@@ -190,7 +190,7 @@ namespace SelsaVik.Tests
         [InlineData("1.0.3", "1.0.3", "ca-app-pub-1~2", "ca-app-pub-1/", false)]
         [InlineData("1.0.3", "1.0.4", "ca-app-pub-1~2", "ca-app-pub-1/", true)]
         [InlineData("1.0.3", "1.0.2", "ca-app-pub-1~2", "ca-app-pub-1/", false)]
-        [InlineData("1.2.10", "1.3", "ca-app-pub-1~2", "ca-app-pub-1/", false)]
+        [InlineData("1.2.10", "1.3", "ca-app-pub-1~2", "ca-app-pub-1/", true)]
         [InlineData("1.0.3", "1.0.3", "ca-app-pub-1~2", "ca-app-pub-9/", true)]
         [InlineData("1.0.3", "1.0.3", "ca-app-pub-1~3", "ca-app-pub-1/", true)]
         [InlineData("1.0.3", "1.0.3", "ca-app-pub-1~2", null, true)]

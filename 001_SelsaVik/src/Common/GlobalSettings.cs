@@ -99,15 +99,14 @@ namespace SelsaVik.Common
         }
 
         /// <summary>
-        /// Versions are compared as digits with dots removed, so "1.2.10" becomes 1210 and "1.3"
-        /// becomes 13.
+        /// Versions are compared part by part, so "1.3" is newer than "1.2.10".
         /// </summary>
         public static bool ShouldSuggestUpgrade()
         {
             try
             {
-                var currentVersion = long.Parse(AppInfo.VersionString.Replace(".", ""));
-                var latestVersion = long.Parse(RemotePackageSettings.PackageConfigurationRoot.PackageValidation.VersionOnGooglePlay.Replace(".", ""));
+                var currentVersion = Version.Parse(AppInfo.VersionString);
+                var latestVersion = Version.Parse(RemotePackageSettings.PackageConfigurationRoot.PackageValidation.VersionOnGooglePlay);
 
                 if (currentVersion < latestVersion)
                 {

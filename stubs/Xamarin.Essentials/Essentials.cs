@@ -76,10 +76,7 @@ namespace Xamarin.Essentials
 
         public static void Set(string key, int value) => Save(key, value.ToString(CultureInfo.InvariantCulture));
 
-        /// <summary>
-        /// Removes the one key, as the app's callers expect.
-        /// </summary>
-        public static void Clear(string key) => Save(key, null);
+        public static void Remove(string key) => Save(key, null);
     }
 
     public static class FileSystem

@@ -21,13 +21,13 @@ namespace SelsaVik.Common
         /// </summary>
         public static void ClearLocallySavedData()
         {
-            // This setter writes an empty string, and the Clear below then removes that key as
+            // This setter writes an empty string, and the Remove below then removes that key as
             // well.
             FavoriteList = "";
-            Preferences.Clear(SavedData_FavoriteList);
-            Preferences.Clear(SavedData_LastContentConfigurationUrl);
-            Preferences.Clear(SavedData_ContentConfigurationRootJson);
-            Preferences.Clear(SavedData_IsSpeakerOn);
+            Preferences.Remove(SavedData_FavoriteList);
+            Preferences.Remove(SavedData_LastContentConfigurationUrl);
+            Preferences.Remove(SavedData_ContentConfigurationRootJson);
+            Preferences.Remove(SavedData_IsSpeakerOn);
             // The favourites read into memory go too, so the next GetFavorites reads the cleared list.
             FavoriteListInMemory = null;
         }

@@ -301,6 +301,7 @@ namespace SelsaVik.Tests
             Assert.Equal("ca-app-pub-5550001110000004/3000000003", setting.AdUnitIds.RewardedId);
             Assert.False(setting.PackageConfig.IsFreeMode);
             Assert.False(GlobalSettings.ShouldSuggestUpgrade());
+            Assert.False(GlobalImageSource.IsExistCurrentStageImage("img_menu.png"));
             Assert.EndsWith(".png", GlobalHelper.GetCachePath("http://127.0.0.1/covers/fox.png"));
         }
     }

@@ -76,11 +76,12 @@ namespace SelsaVik.Common
         public static readonly ImageSource Premium = GetCommonImage("img_premium.png");
 
         /// <summary>
-        /// Checks whether the current package's stage image source is non-null.
+        /// Checks whether the current package's stage image is embedded.
         /// </summary>
         public static bool IsExistCurrentStageImage(string imageName)
         {
-            return GetCurrentStageImage(imageName) != null;
+            return typeof(ImageResourceExtension).GetTypeInfo().Assembly.GetManifestResourceInfo(
+                $"SelsaVik.Package.{PackageConfig.InitPackage}.Stage.{imageName}") != null;
         }
 
         /// <summary>
@@ -95,11 +96,11 @@ namespace SelsaVik.Common
         }
 
         /// <summary>
-        /// Checks whether the current package's image source is non-null.
+        /// Checks whether the current package's image is embedded.
         /// </summary>
         public static bool IsExistCurrentPackageImage(string imageName)
         {
-            return GetCurrentPackageImage(imageName) != null;
+            return IsExistPackageImage(PackageConfig.InitPackage, imageName);
         }
 
         public static ImageSource GetCurrentPackageImage(string imageName)
@@ -108,11 +109,12 @@ namespace SelsaVik.Common
         }
         
         /// <summary>
-        /// Checks whether the named package's image source is non-null.
+        /// Checks whether the named package's image is embedded.
         /// </summary>
         public static bool IsExistPackageImage(string packageId, string imageName)
         {
-            return GetPackageImage(packageId, imageName) != null;
+            return typeof(ImageResourceExtension).GetTypeInfo().Assembly.GetManifestResourceInfo(
+                $"SelsaVik.Package.{packageId}.Image.{imageName}") != null;
         }
 
         /// <summary>

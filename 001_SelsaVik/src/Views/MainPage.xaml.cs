@@ -306,9 +306,6 @@ namespace SelsaVik.Views
             // Load data from cloud
             if (RemotePackageSettings.LoadRemoteConfiguration())
             {
-                // If the package config loads but has an empty content URL, neither the controls
-                // nor the failure path runs, so no ads or clock are set up and no connect message
-                // is shown.
                 if (!string.IsNullOrEmpty(RemotePackageSettings.PackageConfig.ContentConfigurationUrl))
                 {
                     var ok = CachableRemoteContentSettings.LoadConfiguration(
@@ -316,8 +313,8 @@ namespace SelsaVik.Views
                         RemotePackageSettings.PackageConfig.ShouldCacheContentConfiguration
                         );
                     // Controls, ads and the event clock start only when both the package and
-                    // content configuration loaded; every other path returns through
-                    // HandleMissingRemoteSettings or does nothing.
+                    // content configuration loaded; every other path, an empty content URL
+                    // included, goes through HandleMissingRemoteSettings.
                     if (ok)
                     {
                         InitControls();
@@ -325,8 +322,8 @@ namespace SelsaVik.Views
 
                         return;
                     }
-                    HandleMissingRemoteSettings();
                 }
+                HandleMissingRemoteSettings();
             }
             else
             {

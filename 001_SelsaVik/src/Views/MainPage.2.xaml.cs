@@ -379,6 +379,10 @@ namespace SelsaVik.Views
                 return;
 
 
+            // A tap while the game page is already being opened spends no credit.
+            if (GlobalSettings.IsGameRunningLock)
+                return;
+
             // By now can start the chosen Item
             ReRandomGroupImage();
             // In free mode no credit is checked or spent.

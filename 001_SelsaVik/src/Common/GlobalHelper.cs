@@ -87,9 +87,11 @@ namespace SelsaVik.Common
         {
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                WebClient client = new WebClient();
-                Uri uri = new Uri(URL);
-                return client.DownloadString(uri);
+                using (WebClient client = new WebClient())
+                {
+                    Uri uri = new Uri(URL);
+                    return client.DownloadString(uri);
+                }
             }
             return null;
         }

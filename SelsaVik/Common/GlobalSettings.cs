@@ -17,14 +17,14 @@ namespace SelsaVik.Common
 
         public static ItemConfig SelectedItem;
 
-        public static string SelectedGrouop;
+        public static string SelectedGroup;
 
         public static UserPreferencesVersion CurrentUserPreferencesVersion { get; set; } = new UserPreferencesVersion();
         public static UserPreferences CurrentUserPreferences { get; set; } = new UserPreferences();
 
         public static Views.MainPage MainPageInstance;
 
-        public static string AdmobApplicationIdFromMainfest;
+        public static string AdmobApplicationIdFromManifest;
 
         public static AdMobSetting AdUnitIds;
 
@@ -114,7 +114,7 @@ namespace SelsaVik.Common
                 }
 
                 // An Admob setting that fails validation also triggers the upgrade prompt.
-                if (!RemotePackageSettings.PackageConfigurationRoot.PackageValidation.ValidateAdmobSetting(AdmobApplicationIdFromMainfest, AdUnitIds))
+                if (!RemotePackageSettings.PackageConfigurationRoot.PackageValidation.ValidateAdmobSetting(AdmobApplicationIdFromManifest, AdUnitIds))
                 {
                     return true;
                 }

@@ -28,19 +28,19 @@ namespace SelsaVik.Views
             List<Grid> colList = new List<Grid>();
 
             _CurrentFilteredItems = new List<ItemConfig>();
-            if (GlobalSettings.SelectedGrouop == cGroupFavorites)
+            if (GlobalSettings.SelectedGroup == cGroupFavorites)
             {
                 // Favourites are sorted by name. The other group lists keep the order of
                 // GlobalSettings.Items.
                 _CurrentFilteredItems = GlobalSettings.Items.Where(x => x.IsFavorite).OrderBy(x => x.Name).ToList();
             }
-            else if (GlobalSettings.SelectedGrouop == cGroupRecommended)
+            else if (GlobalSettings.SelectedGroup == cGroupRecommended)
             {
                 _CurrentFilteredItems = GenerateRecommendedItems();
             }
             else
             {
-                _CurrentFilteredItems = GlobalSettings.Items.Where(x => x.Groups.Contains(GlobalSettings.SelectedGrouop)).ToList();
+                _CurrentFilteredItems = GlobalSettings.Items.Where(x => x.Groups.Contains(GlobalSettings.SelectedGroup)).ToList();
             }
 
             foreach (ItemConfig item in _CurrentFilteredItems)
@@ -616,7 +616,7 @@ namespace SelsaVik.Views
             // below only clean request timer, so that can respect the correct cool down
             ResetInterstitialAdCoolDown();
         }
-        private void SetupRewradAd()
+        private void SetupRewardAd()
         {
             btnRewardWatchAd.Text = $@"Please Watch an Ad to Earn {RemotePackageSettings.PackageConfig.CreditEarnedAfterRewardAd} Credits";
 

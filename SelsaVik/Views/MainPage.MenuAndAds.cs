@@ -303,7 +303,7 @@ namespace SelsaVik.Views
         void DisplayVersionInfo()
         {
             var txtPassValidation = "[Verified]";
-            if (!RemotePackageSettings.PackageConfigurationRoot.PackageValidation.ValidateAdmobSetting(GlobalSettings.AdmobApplicationIdFromMainfest, GlobalSettings.AdUnitIds))
+            if (!RemotePackageSettings.PackageConfigurationRoot.PackageValidation.ValidateAdmobSetting(GlobalSettings.AdmobApplicationIdFromManifest, GlobalSettings.AdUnitIds))
             {
                 txtPassValidation = "[Invalid]";
             }

@@ -92,7 +92,7 @@ namespace SelsaVik.Views
             // Globals
             GlobalSettings.Groups = new Dictionary<String, List<ItemConfig>>();
             GlobalSettings.Items = new List<ItemConfig>();
-            GlobalSettings.SelectedGrouop = null;
+            GlobalSettings.SelectedGroup = null;
             GlobalSettings.SelectedItem = null;
             GlobalSettings.IsInterstitialAdRunningLock = false;
             GlobalSettings.IsRewardAdRunningLock = false;
@@ -153,7 +153,7 @@ namespace SelsaVik.Views
         private void LoadOnePackage()
         {
             // Order matters: Items and Groups must be filled before the group buttons are built,
-            // and the group buttons set SelectedGrouop before the item list is filtered by it.
+            // and the group buttons set SelectedGroup before the item list is filtered by it.
             LoadPackageJson();
             SetupGroupButtons();
             ReSetupItemListBasedOnSelectedGroup();
@@ -354,7 +354,7 @@ namespace SelsaVik.Views
 
             // setup AD buttons
             SetupBanner();
-            SetupRewradAd();
+            SetupRewardAd();
             SetUpInterstitialAd();
         }
 
@@ -416,7 +416,7 @@ namespace SelsaVik.Views
 
             // Recommended is the group selected after every rebuild, whichever group was selected
             // before.
-            GlobalSettings.SelectedGrouop = cGroupRecommended;
+            GlobalSettings.SelectedGroup = cGroupRecommended;
             RefreshGroupBorderColors();
         }
 
@@ -449,7 +449,7 @@ namespace SelsaVik.Views
             {
                 foreach (var btn in _GroupButtonPointer)
                 {
-                    if ((string)btn.CommandParameter == GlobalSettings.SelectedGrouop)
+                    if ((string)btn.CommandParameter == GlobalSettings.SelectedGroup)
                     {
                         btn.BorderColor = Color.Yellow;
                     }
@@ -512,11 +512,11 @@ namespace SelsaVik.Views
             var key = (string)(sender as ImageButton).CommandParameter;
             // Clicking the group already selected does nothing, so the list is not reloaded for no
             // change.
-            if (GlobalSettings.SelectedGrouop != key)
+            if (GlobalSettings.SelectedGroup != key)
             {
-                GlobalSettings.SelectedGrouop = key;
+                GlobalSettings.SelectedGroup = key;
                 RefreshGroupBorderColors();
-                DisplayToastMessage(3, "Loading '" + GlobalSettings.SelectedGrouop + "' ...");
+                DisplayToastMessage(3, "Loading '" + GlobalSettings.SelectedGroup + "' ...");
                 // refresh in below
                 ReSetupItemListBasedOnSelectedGroup();
             }

@@ -67,7 +67,7 @@ namespace Phone
             AppInfo.PackageName = (string)manifest.Attribute("package");
             AppInfo.VersionString = (string)manifest.Attribute(android + "versionName");
             AppInfo.Name = (string)manifest.Element("application").Attribute(android + "label");
-            GlobalSettings.AdmobApplicationIdFromMainfest = manifest.Descendants("meta-data")
+            GlobalSettings.AdmobApplicationIdFromManifest = manifest.Descendants("meta-data")
                 .Where(x => (string)x.Attribute(android + "name") == "com.google.android.gms.ads.APPLICATION_ID")
                 .Select(x => (string)x.Attribute(android + "value"))
                 .FirstOrDefault();

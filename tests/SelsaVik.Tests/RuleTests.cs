@@ -198,7 +198,7 @@ namespace SelsaVik.Tests
         public void SuggestUpgrade_WhenGooglePlayIsNewerOrTheAdSettingIsInvalid(string appVersion, string playVersion, string remoteApplicationId, string unitPrefix, bool expected)
         {
             AppInfo.VersionString = appVersion;
-            GlobalSettings.AdmobApplicationIdFromMainfest = "ca-app-pub-1~2";
+            GlobalSettings.AdmobApplicationIdFromManifest = "ca-app-pub-1~2";
             GlobalSettings.AdUnitIds = unitPrefix == null ? null : new AdMobSetting { BannerId = unitPrefix + "1", InterstitialId = unitPrefix + "2", RewardedId = unitPrefix + "3" };
             RemotePackageSettings.PackageConfigurationRoot = new PackageConfigurationRoot
             {

@@ -56,11 +56,11 @@ namespace SelsaVik.Common
                 }
 
                 //or from remote file
-                string json2 = GetContentConfigurationJson(url);
-                if (!string.IsNullOrWhiteSpace(json2))
+                string remoteJson = GetContentConfigurationJson(url);
+                if (!string.IsNullOrWhiteSpace(remoteJson))
                 {
-                    ContentConfigurationRoot = JsonConvert.DeserializeObject<ContentConfigurationRoot>(json2);
-                    GlobalHelper.WriteDebug(MethodInfo.GetCurrentMethod(), json2);
+                    ContentConfigurationRoot = JsonConvert.DeserializeObject<ContentConfigurationRoot>(remoteJson);
+                    GlobalHelper.WriteDebug(MethodInfo.GetCurrentMethod(), remoteJson);
 
                     // Saved before the file is written; if writing then fails, false is returned
                     // even though the catalogue is already loaded in memory.
@@ -73,7 +73,7 @@ namespace SelsaVik.Common
                     }
                     // The file is written even when caching is off, so a later run with caching on
                     // can use it.
-                    File.WriteAllText(cachedFilePath, json2);
+                    File.WriteAllText(cachedFilePath, remoteJson);
                     return true;
                 }
             }

@@ -100,7 +100,7 @@ namespace SelsaVik.Common
         /// Maps each URL to its running WebClient so a second request for the same URL attaches to
         /// the first download instead of starting another.
         /// </summary>
-        private static Dictionary<string, WebClient> IsDownloadInProgress = new Dictionary<string, WebClient>();
+        private static Dictionary<string, WebClient> DownloadsInProgress = new Dictionary<string, WebClient>();
         
         public static string GenCacheFileNameFromUrl(string url)
         {
@@ -266,7 +266,7 @@ namespace SelsaVik.Common
         public static void DownloadMp3(string url, MediaElement xPlayer)
         {
             var cachePath = GetCachePath(url);
-            if (File.Exists(cachePath) && !IsDownloadInProgress.ContainsKey(url))
+            if (File.Exists(cachePath) && !DownloadsInProgress.ContainsKey(url))
             {
                 xPlayer.Source = new FileMediaSource { File = cachePath };
                 return;
@@ -274,10 +274,10 @@ namespace SelsaVik.Common
 
             // The first caller owns the download and removes the URL from the in-progress map when
             // it completes.
-            if (!IsDownloadInProgress.ContainsKey(url))
+            if (!DownloadsInProgress.ContainsKey(url))
             {
                 WebClient client = new WebClient();
-                IsDownloadInProgress[url] = client;
+                DownloadsInProgress[url] = client;
                 client.DownloadProgressChanged += (sender, e) =>
                 {
                     WriteDebug(MethodBase.GetCurrentMethod(), $"{e.ProgressPercentage}% -> {url}");
@@ -300,7 +300,7 @@ namespace SelsaVik.Common
                     }
                     finally
                     {
-                        IsDownloadInProgress.Remove(url);
+                        DownloadsInProgress.Remove(url);
                     }
                 };
                 client.DownloadFileAsync(new Uri(url), cachePath);
@@ -309,7 +309,7 @@ namespace SelsaVik.Common
             {
                 // Later callers only add a completion handler; they do not remove the entry, which
                 // the first handler does.
-                var client = IsDownloadInProgress[url];
+                var client = DownloadsInProgress[url];
                 if (client != null)
                 {
                     client.DownloadFileCompleted += (sender, e) =>
@@ -333,16 +333,16 @@ namespace SelsaVik.Common
         public static void DownloadImage(string url, ImageButton imgButton)
         {
             var cachePath = GetCachePath(url);
-            if (File.Exists(cachePath) && !IsDownloadInProgress.ContainsKey(url))
+            if (File.Exists(cachePath) && !DownloadsInProgress.ContainsKey(url))
             {
                 imgButton.Source = ImageSource.FromFile(cachePath);
                 return;
             }
 
-            if (!IsDownloadInProgress.ContainsKey(url))
+            if (!DownloadsInProgress.ContainsKey(url))
             {
                 WebClient client = new WebClient();
-                IsDownloadInProgress[url] = client;
+                DownloadsInProgress[url] = client;
                 client.DownloadProgressChanged += (sender, e) =>
                 {
                     WriteDebug(MethodBase.GetCurrentMethod(), $"{e.ProgressPercentage}% -> {url}");
@@ -365,14 +365,14 @@ namespace SelsaVik.Common
                     }
                     finally
                     {
-                        IsDownloadInProgress.Remove(url);
+                        DownloadsInProgress.Remove(url);
                     }
                 };
                 client.DownloadFileAsync(new Uri(url), cachePath);
             }
             else
             {
-                var client = IsDownloadInProgress[url];
+                var client = DownloadsInProgress[url];
                 if (client != null)
                 {
                     client.DownloadFileCompleted += (sender, e) =>
@@ -396,16 +396,16 @@ namespace SelsaVik.Common
         public static void DownloadPageBackgroundImage(string url, Page page)
         {
             var cachePath = GetCachePath(url);
-            if (File.Exists(cachePath) && !IsDownloadInProgress.ContainsKey(url))
+            if (File.Exists(cachePath) && !DownloadsInProgress.ContainsKey(url))
             {
                 page.BackgroundImageSource = ImageSource.FromFile(cachePath);
                 return;
             }
 
-            if (!IsDownloadInProgress.ContainsKey(url))
+            if (!DownloadsInProgress.ContainsKey(url))
             {
                 WebClient client = new WebClient();
-                IsDownloadInProgress[url] = client;
+                DownloadsInProgress[url] = client;
                 client.DownloadProgressChanged += (sender, e) =>
                 {
                     WriteDebug(MethodBase.GetCurrentMethod(), $"{e.ProgressPercentage}% -> {url}");
@@ -428,14 +428,14 @@ namespace SelsaVik.Common
                     }
                     finally
                     {
-                        IsDownloadInProgress.Remove(url);
+                        DownloadsInProgress.Remove(url);
                     }
                 };
                 client.DownloadFileAsync(new Uri(url), cachePath);
             }
             else
             {
-                var client = IsDownloadInProgress[url];
+                var client = DownloadsInProgress[url];
                 if (client != null)
                 {
                     client.DownloadFileCompleted += (sender, e) =>

@@ -33,35 +33,35 @@ namespace SelsaVik.Common
         public static bool IsGameRunningLock = false;
 
         /// <summary>
-        /// Counts are keyed by type name joined to mpo, then by ad type. Example: type "Foo" with
-        /// mpo 3 gives key "Foo3".
+        /// Counts are keyed by type name joined to the orientation, then by ad type. Example:
+        /// type "Foo" with orientation 3 gives key "Foo3".
         /// </summary>
         private static Dictionary<string, Dictionary<AdType, int>> AdCountDict = new Dictionary<string, Dictionary<AdType, int>>();
 
-        public static int GetAdCount(Type type, int mpo, AdType adType)
+        public static int GetAdCount(Type type, int orientation, AdType adType)
         {
-            var mpoKey = type.Name + mpo.ToString();
-            if (AdCountDict.ContainsKey(mpoKey) && AdCountDict[mpoKey].ContainsKey(adType))
+            var key = type.Name + orientation.ToString();
+            if (AdCountDict.ContainsKey(key) && AdCountDict[key].ContainsKey(adType))
             {
-                return AdCountDict[mpoKey][adType];
+                return AdCountDict[key][adType];
             }
             return 0;
         }
 
-        public static void IncrementAdCount(Type type, int mpo, AdType adType)
+        public static void IncrementAdCount(Type type, int orientation, AdType adType)
         {
-            var mpoKey = type.Name + mpo.ToString();
-            if (!AdCountDict.ContainsKey(mpoKey))
+            var key = type.Name + orientation.ToString();
+            if (!AdCountDict.ContainsKey(key))
             {
-                AdCountDict[mpoKey] = new Dictionary<AdType, int>();
+                AdCountDict[key] = new Dictionary<AdType, int>();
             }
 
-            if (!AdCountDict[mpoKey].ContainsKey(adType))
+            if (!AdCountDict[key].ContainsKey(adType))
             {
-                AdCountDict[mpoKey][adType] = 0;
+                AdCountDict[key][adType] = 0;
             }
 
-            AdCountDict[mpoKey][adType] += 1;
+            AdCountDict[key][adType] += 1;
         }
 
         /// <summary>
@@ -73,10 +73,10 @@ namespace SelsaVik.Common
             var strBuilder = new StringBuilder();
             foreach (var key in AdCountDict.Keys)
             {
-                var tmpDict = AdCountDict[key];
-                foreach (var key2 in tmpDict.Keys)
+                var adCounts = AdCountDict[key];
+                foreach (var adType in adCounts.Keys)
                 {
-                    var line = $"{key} - {key2.ToString()}: {tmpDict[key2]}";
+                    var line = $"{key} - {adType.ToString()}: {adCounts[adType]}";
                     strBuilder.AppendLine(GetNonLowerCases(line));
                 }
 

@@ -101,7 +101,7 @@ namespace SelsaVik.Tests
         internal static void ResetStatics()
         {
             SetStatic(typeof(LocallySavedData), "FavoriteListInMemory", null);
-            ((IDictionary)GetStatic(typeof(GlobalHelper), "IsDownloadInProgress")).Clear();
+            ((IDictionary)GetStatic(typeof(GlobalHelper), "DownloadsInProgress")).Clear();
             ((IDictionary)GetStatic(typeof(GlobalSettings), "AdCountDict")).Clear();
             RemotePackageSettings.PackageConfigurationRoot = null;
             CachableRemoteContentSettings.ContentConfigurationRoot = null;

@@ -110,7 +110,7 @@ namespace SelsaVik.Views
                     }
                 };
 
-                Image imgD = new Image
+                Image imgDiamond = new Image
                 {
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.Center,
@@ -118,7 +118,7 @@ namespace SelsaVik.Views
                     HeightRequest = 30,
                     Aspect = Aspect.Fill,
                 };
-                SetDiamondImageToButton(imgD, item.Cost);
+                SetDiamondImageToButton(imgDiamond, item.Cost);
 
                 ImageButton imgHeart = new ImageButton
                 {
@@ -137,7 +137,7 @@ namespace SelsaVik.Views
 
                 // In free mode the cost diamond is left out, and only the heart is shown.
                 if (!RemotePackageSettings.PackageConfig.IsFreeMode)
-                    gridHeartDiamond.Children.Add(imgD, 0, 2);
+                    gridHeartDiamond.Children.Add(imgDiamond, 0, 2);
 
                 colBtn.Children.Add(gridHeartDiamond, 2, 0);
             }

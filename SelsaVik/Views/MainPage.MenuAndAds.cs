@@ -127,7 +127,7 @@ namespace SelsaVik.Views
         /// The snackbar task is not awaited, so the caller continues at once and the message shows
         /// for the given number of seconds on its own.
         /// </summary>
-        void DisplayToastMessage(int durationIsSec, string msg)
+        void DisplayToastMessage(int durationInSec, string msg)
         {
             var options = new SnackBarOptions
             {
@@ -135,7 +135,7 @@ namespace SelsaVik.Views
                 {
                     Message = msg,
                 },
-                Duration = TimeSpan.FromSeconds(durationIsSec)
+                Duration = TimeSpan.FromSeconds(durationInSec)
             };
             this.DisplaySnackBarAsync(options);
         }
@@ -307,7 +307,7 @@ namespace SelsaVik.Views
             {
                 txtPassValidation = "[Invalid]";
             }
-            var txtAppName = GlobalHelper.ConcatWithNewLine(new string[]
+            var txtVersionInfo = GlobalHelper.ConcatWithNewLine(new string[]
             {
                 AppInfo.Name,
                 $"GPV: {RemotePackageSettings.PackageConfigurationRoot.PackageValidation.VersionOnGooglePlay}",
@@ -320,7 +320,7 @@ namespace SelsaVik.Views
                 $"IAs:  { InterstitialAdNextPopUp}",
                 txtPassValidation
             });
-            DisplayAlert("Version Info", txtAppName, "Close");
+            DisplayAlert("Version Info", txtVersionInfo, "Close");
         }
         private void btnViewPolicy_Clicked(object sender, System.EventArgs e)
         {

@@ -113,13 +113,13 @@ namespace SelsaVik.Views
                         .ToList();
 
                 // Favorites
-                Dictionary<string, bool> ctx = LocallySavedData.GetFavorites();
+                Dictionary<string, bool> favorites = LocallySavedData.GetFavorites();
                 foreach (var item in GlobalSettings.Items)
                 {
                     // Only the presence of the name as a key in the saved favorites marks an item;
                     // the stored bool value is not read, and items absent from the map keep
                     // whatever IsFavorite they already had.
-                    if (ctx.Keys.Contains(item.Name))
+                    if (favorites.Keys.Contains(item.Name))
                     {
                         item.IsFavorite = true;
                     }
@@ -387,14 +387,14 @@ namespace SelsaVik.Views
             pnlGroups.Children.Clear();
             _GroupButtonPointer.Clear();
 
-            var allVertPanls = new List<StackLayout>();
+            var allVerticalPanels = new List<StackLayout>();
 
             // Two static groups
-            var favoritePanel = CreateOneGroupItem(allVertPanls, cGroupFavorites);
-            favoritePanel.Source = GlobalImageSource.HeartFilled;
+            var favoriteButton = CreateOneGroupItem(allVerticalPanels, cGroupFavorites);
+            favoriteButton.Source = GlobalImageSource.HeartFilled;
 
-            var recommendedPanel = CreateOneGroupItem(allVertPanls, cGroupRecommended);
-            recommendedPanel.Source = GlobalImageSource.Recommended;
+            var recommendedButton = CreateOneGroupItem(allVerticalPanels, cGroupRecommended);
+            recommendedButton.Source = GlobalImageSource.Recommended;
 
             // Dynamic Groups
             var theKeys = GlobalSettings.Groups.Keys.ToList();
@@ -405,11 +405,11 @@ namespace SelsaVik.Views
                 // show a different picture for the same group.
                 var oneItem = containedItems[GlobalHelper.GetRandomIndex(containedItems.Count)];
 
-                var btn = CreateOneGroupItem(allVertPanls, key);
+                var btn = CreateOneGroupItem(allVerticalPanels, key);
                 GlobalHelper.DownloadImage(oneItem.ImageUrl, btn);
             }
 
-            foreach (var pnl in allVertPanls)
+            foreach (var pnl in allVerticalPanels)
             {
                 pnlGroups.Children.Add(pnl);
             }
@@ -461,7 +461,7 @@ namespace SelsaVik.Views
             });
         }
 
-        private ImageButton CreateOneGroupItem(List<StackLayout> allVertPanls, string key)
+        private ImageButton CreateOneGroupItem(List<StackLayout> allVerticalPanels, string key)
         {
             var pnl = new StackLayout()
             {
@@ -469,7 +469,7 @@ namespace SelsaVik.Views
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Spacing = 0
             };
-            allVertPanls.Add(pnl);
+            allVerticalPanels.Add(pnl);
             var btn = new ImageButton
             {
                 HorizontalOptions = LayoutOptions.Center,

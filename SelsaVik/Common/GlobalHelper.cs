@@ -241,7 +241,7 @@ namespace SelsaVik.Common
             PackageSettingRoot result = null;
             var type = typeof(LoadResourceText);
             var assembly = type.GetTypeInfo().Assembly;
-            var file = $"SelsaVik.Package.{packageId}.{packageId}_Setting.json";
+            var file = $"{GlobalConsts.PackageResDotPath}{packageId}.{packageId}_Setting.json";
 
             using (var sr = new StreamReader(assembly.GetManifestResourceStream(file)))
             {

@@ -81,7 +81,7 @@ namespace SelsaVik.Common
         public static bool IsExistCurrentStageImage(string imageName)
         {
             return typeof(ImageResourceExtension).GetTypeInfo().Assembly.GetManifestResourceInfo(
-                $"SelsaVik.Package.{PackageConfig.InitPackage}.Stage.{imageName}") != null;
+                $"{GlobalConsts.PackageResDotPath}{PackageConfig.InitPackage}.Stage.{imageName}") != null;
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace SelsaVik.Common
         public static ImageSource GetCurrentStageImage(string imageName)
         {
             return ImageSource.FromResource(
-                $"SelsaVik.Package.{PackageConfig.InitPackage}.Stage.{imageName}", typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+                $"{GlobalConsts.PackageResDotPath}{PackageConfig.InitPackage}.Stage.{imageName}", typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
@@ -114,7 +114,7 @@ namespace SelsaVik.Common
         public static bool IsExistPackageImage(string packageId, string imageName)
         {
             return typeof(ImageResourceExtension).GetTypeInfo().Assembly.GetManifestResourceInfo(
-                $"SelsaVik.Package.{packageId}.Image.{imageName}") != null;
+                $"{GlobalConsts.PackageResDotPath}{packageId}.Image.{imageName}") != null;
         }
 
         /// <summary>
@@ -123,14 +123,14 @@ namespace SelsaVik.Common
         public static ImageSource GetPackageImage(string packageId, string imageName)
         {
             return ImageSource.FromResource(
-                $"SelsaVik.Package.{packageId}.Image.{imageName}", typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+                $"{GlobalConsts.PackageResDotPath}{packageId}.Image.{imageName}", typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
         public static ImageSource GetCommonImage(string imageName)
         {
             return ImageSource.FromResource(
-                $"SelsaVik.CommonResource.{imageName}", typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+                $"{GlobalConsts.CommonResDotPath}{imageName}", typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
     }
 }

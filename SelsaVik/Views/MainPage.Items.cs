@@ -171,7 +171,7 @@ namespace SelsaVik.Views
             // give those 4 plus 6 random favourites. With more than 10 non-favourites, 10 of them
             // are picked at random and no favourites are used. An empty item list gives an empty
             // result.
-            if (nonFav.Count <= 10)
+            if (nonFav.Count <= numOfItemsDesired)
             {
                 var list = new List<ItemConfig>(nonFav);
                 var fav = GlobalSettings.Items.Where(x => x.IsFavorite).ToList();

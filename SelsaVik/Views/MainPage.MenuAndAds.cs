@@ -212,7 +212,7 @@ namespace SelsaVik.Views
             }
             else
             {
-                DisplayToastMessage(3, "Please ensure you are connected to internet. If the problem persist, please restart the application.");
+                DisplayToastMessage(3, GlobalConsts.NoInternetAlert);
             }
         }
         #endregion Show Rewarded Video - Method

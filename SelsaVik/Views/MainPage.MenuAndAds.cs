@@ -559,23 +559,24 @@ namespace SelsaVik.Views
         private void SubmitFeedbackButton_Clicked(object sender, System.EventArgs e)
         {
             grdSubmitFeedbackOverlay.IsVisible = false;
-            if ((edtSubmitFeedback.Text ?? "").Trim() == "debug")
+            var feedback = (edtSubmitFeedback.Text ?? "").Trim();
+            if (feedback == "debug")
             {
                 edtDebug.Text = string.Join(Environment.NewLine + Environment.NewLine, GlobalHelper.DebugMessages);
                 grdDebugOverlay.IsVisible = true;
             }
-            else if ((edtSubmitFeedback.Text ?? "").Trim() == "iap")
+            else if (feedback == "iap")
             {
                 grdIAPOverlay.IsVisible = true;
             }
-            else if ((edtSubmitFeedback.Text ?? "").Trim() == "restart")
+            else if (feedback == "restart")
             {
                 LocallySavedData.ClearLocallySavedData();
                 GlobalHelper.ClearAllCache();
                 Restart();
 				RunWhenMainPageAppears();
             }
-            else if ((edtSubmitFeedback.Text ?? "").Trim().StartsWith("restart "))  //with argument for version
+            else if (feedback.StartsWith("restart "))  //with argument for version
             {
                 LocallySavedData.ClearLocallySavedData();
                 GlobalHelper.ClearAllCache();
